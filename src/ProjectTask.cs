@@ -49,6 +49,13 @@ namespace ProjectsTracker
         public List<TaskRow> Tasks { get; set; } = new List<TaskRow>();
     }
 
+    /// <summary>One task line under a project header, taken from a ProjectTask.</summary>
+    public class TaskRow
+    {
+        public string TaskName { get; set; } = string.Empty;
+        public string DetailsLabel { get; set; } = string.Empty;
+    }
+
     /// <summary>JSON persistence helpers for the task list.</summary>
     public static class ProjectTaskStore
     {
