@@ -35,8 +35,9 @@ public static class TimeFormat
         Match match = HoursMinutesPattern.Match(text);
         if (match.Success && (match.Groups[1].Success || match.Groups[2].Success))
         {
-            int hours = match.Groups[1].Success ? int.Parse(match.Groups[1].Value) : 0;
-            int minutes = match.Groups[2].Success ? int.Parse(match.Groups[2].Value) : 0;
+            // Read as double, so a long run of digits cannot overflow.
+            double hours = match.Groups[1].Success ? double.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture) : 0;
+            double minutes = match.Groups[2].Success ? double.Parse(match.Groups[2].Value, CultureInfo.InvariantCulture) : 0;
             return hours + minutes / 60.0;
         }
 
@@ -44,7 +45,7 @@ public static class TimeFormat
         if (match.Success)
         {
             int minutes = int.Parse(match.Groups[2].Value);
-            return minutes <= 59 ? int.Parse(match.Groups[1].Value) + minutes / 60.0 : null;
+            return minutes <= 59 ? double.Parse(match.Groups[1].Value, CultureInfo.InvariantCulture) + minutes / 60.0 : null;
         }
 
         // No sign is allowed, so negative values are refused.

@@ -28,6 +28,8 @@ public class TimeFormatTests
     [InlineData("1.5", 1.5)]
     [InlineData("2", 2.0)]
     [InlineData("  1h 15m  ", 1.25)]
+    [InlineData("99999999999h", 99999999999.0)]
+    [InlineData("99999999999:30", 99999999999.5)]
     public void TryParseHoursMinutes_accepts_each_form(string text, double expected)
     {
         Assert.Equal(expected, TimeFormat.TryParseHoursMinutes(text)!.Value, 9);
