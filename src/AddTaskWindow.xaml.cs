@@ -176,6 +176,11 @@ public partial class AddTaskWindow : Window
     private static void AddTaskToCalendar(ProjectTask task)
     {
         var entries = LoadEntries();
+        if (entries == null)
+        {
+            return;
+        }
+
         entries.Add(new Entry
         {
             Timestamp = (task.DueDate ?? DateTime.Today).Date,
@@ -187,10 +192,10 @@ public partial class AddTaskWindow : Window
     }
 
     /// <summary>
-    /// A missing file, JSON null or a read error all yield an empty list. The next save then writes
-    /// only what that list holds.
+    /// A missing file or JSON null yields an empty list. A read error yields null, so the file is
+    /// not rewritten without the entries it holds.
     /// </summary>
-    private static List<Entry> LoadEntries()
+    private static List<Entry>? LoadEntries()
     {
         try
         {
@@ -203,6 +208,7 @@ public partial class AddTaskWindow : Window
         catch (Exception ex)
         {
             MessageBox.Show("Could not load calendar entries:\n" + ex.Message, "Load Error", MessageBoxButton.OK, MessageBoxImage.Warning);
+            return null;
         }
 
         return new List<Entry>();

@@ -15,6 +15,8 @@ public partial class AllTasksWindow : Window
     public bool EntriesChanged { get; private set; }
 
     private List<Entry> _entries = new();
+    // Set when entries.json could not be read, so SaveEntries leaves the file as it is.
+    private bool _entriesLoadFailed;
     /// <summary>
     /// While true, SelectionChanged is ignored. This lets code select items without creating
     /// entries or showing messages.
@@ -159,6 +161,7 @@ public partial class AllTasksWindow : Window
         catch (Exception ex)
         {
             MessageBox.Show("Could not load entries:\n" + ex.Message, "Load Error", MessageBoxButton.OK, MessageBoxImage.Warning);
+            _entriesLoadFailed = true;
             _entries = new();
         }
     }
@@ -167,6 +170,11 @@ public partial class AllTasksWindow : Window
     {
         try
         {
+            if (_entriesLoadFailed)
+            {
+                throw new IOException("The saved entries could not be loaded, so the file was left unchanged.");
+            }
+
             var options = new JsonSerializerOptions { WriteIndented = true };
             var json = JsonSerializer.Serialize(_entries, options);
             File.WriteAllText(AppPaths.EntriesFilePath, json);

@@ -17,9 +17,13 @@ public class CompletedTask
 /// </summary>
 public static class CompletedTaskStore
 {
+    // Lists handed out after a failed load. Save leaves the file as it is for these, so a read
+    // error never ends in the file being replaced by what such a list holds.
+    private static readonly HashSet<List<CompletedTask>> UnreadLists = new(ReferenceEqualityComparer.Instance);
+
     /// <summary>
-    /// A missing file, JSON null and a read error all return an empty list, so callers cannot tell
-    /// "none yet" from a failure.
+    /// A missing file, JSON null and a read error all return an empty list. After a read error
+    /// it is one that Save will not write, so the unread file is kept.
     /// </summary>
     public static List<CompletedTask> Load(string filePath)
     {
@@ -34,6 +38,9 @@ public static class CompletedTaskStore
         catch (Exception ex)
         {
             MessageBox.Show("Could not load completed tasks:\n" + ex.Message, "Load Error", MessageBoxButton.OK, MessageBoxImage.Warning);
+            var unread = new List<CompletedTask>();
+            UnreadLists.Add(unread);
+            return unread;
         }
 
         return new();
@@ -46,6 +53,11 @@ public static class CompletedTaskStore
     {
         try
         {
+            if (UnreadLists.Contains(tasks))
+            {
+                throw new IOException(Path.GetFileName(filePath) + " could not be loaded, so it was left unchanged.");
+            }
+
             var options = new JsonSerializerOptions { WriteIndented = true };
             var json = JsonSerializer.Serialize(tasks, options);
             File.WriteAllText(filePath, json);

@@ -14,6 +14,8 @@ namespace ProjectsTracker
     public partial class HoursWindow : Window
     {
         private List<Entry> _entries = new List<Entry>();
+        // Set while entries.json could not be read, so SaveEntries leaves the file as it is.
+        private bool _entriesLoadFailed;
         private List<string> _currentProjects = new List<string>();
         private DataTable _matrixTable = new DataTable();
         private MonthOption? _currentMonthOption;
@@ -223,6 +225,7 @@ namespace ProjectsTracker
 
         private void LoadEntriesFromDisk()
         {
+            _entriesLoadFailed = false;
             try
             {
                 // If the file is missing, _entries keeps what it already holds, so Refresh leaves
@@ -237,8 +240,9 @@ namespace ProjectsTracker
             catch (Exception ex)
             {
                 MessageBox.Show($"Could not load entries:\n{ex.Message}", "Load Error", MessageBoxButton.OK, MessageBoxImage.Warning);
-                // After a failed load the list is empty. The next save rewrites the file with only
-                // what is added afterwards.
+                // After a failed load the list is empty, and saves leave the file unchanged until
+                // a later load (Refresh) succeeds.
+                _entriesLoadFailed = true;
                 _entries = new List<Entry>();
             }
         }
@@ -247,6 +251,11 @@ namespace ProjectsTracker
         {
             try
             {
+                if (_entriesLoadFailed)
+                {
+                    throw new IOException("The saved entries could not be loaded, so the file was left unchanged.");
+                }
+
                 string json = JsonSerializer.Serialize(_entries, new JsonSerializerOptions { WriteIndented = true });
                 // Each save rewrites the whole file from _entries.
                 File.WriteAllText(AppPaths.EntriesFilePath, json);

@@ -10,6 +10,8 @@ namespace ProjectsTracker;
 public partial class MainWindow : System.Windows.Window
 {
     private List<Entry> _entries = new();
+    // Set while entries.json could not be read, so SaveEntries leaves the file as it is.
+    private bool _entriesLoadFailed;
     private List<string> _projects = new();
     private List<string> _sponsors = new();
     private List<ProjectTask> _projectTasks = new();
@@ -33,6 +35,7 @@ public partial class MainWindow : System.Windows.Window
 
     private void LoadEntries()
     {
+        _entriesLoadFailed = false;
         try
         {
             if (File.Exists(AppPaths.EntriesFilePath))
@@ -50,8 +53,9 @@ public partial class MainWindow : System.Windows.Window
                 "Load Error",
                 System.Windows.MessageBoxButton.OK,
                 System.Windows.MessageBoxImage.Warning);
-            // On a read failure the file on disk is left as is, but the next SaveEntries rewrites
-            // it from this list alone.
+            // On a read failure the file on disk is left as is, and SaveEntries does not rewrite it
+            // until a later load succeeds.
+            _entriesLoadFailed = true;
             _entries = new List<Entry>();
         }
     }
@@ -60,6 +64,11 @@ public partial class MainWindow : System.Windows.Window
     {
         try
         {
+            if (_entriesLoadFailed)
+            {
+                throw new IOException("The saved entries could not be loaded, so the file was left unchanged.");
+            }
+
             string json = JsonSerializer.Serialize(_entries, new JsonSerializerOptions
             {
                 WriteIndented = true

@@ -59,6 +59,10 @@ namespace ProjectsTracker
     /// <summary>JSON persistence helpers for the task list.</summary>
     public static class ProjectTaskStore
     {
+        // Lists handed out after a failed load. Save leaves the file as it is for these, so a read
+        // error never ends in the file being replaced by what such a list holds.
+        private static readonly HashSet<List<ProjectTask>> UnreadLists = new HashSet<List<ProjectTask>>(ReferenceEqualityComparer.Instance);
+
         public static List<ProjectTask> Load(string filePath)
         {
             try
@@ -72,10 +76,13 @@ namespace ProjectsTracker
             }
             catch (Exception ex)
             {
-                // Read and parse failures are reported and then fall through to an empty list.
-                // Callers cannot tell this apart from a missing file.
+                // Read and parse failures are reported and give an empty list that Save will not
+                // write, so the unread file is kept.
                 MessageBox.Show("Could not load tasks:\n" + ex.Message, "Load Error",
                     MessageBoxButton.OK, MessageBoxImage.Warning);
+                var unread = new List<ProjectTask>();
+                UnreadLists.Add(unread);
+                return unread;
             }
             return new List<ProjectTask>();
         }
@@ -84,6 +91,11 @@ namespace ProjectsTracker
         {
             try
             {
+                if (UnreadLists.Contains(tasks))
+                {
+                    throw new IOException(Path.GetFileName(filePath) + " could not be loaded, so it was left unchanged.");
+                }
+
                 string json = JsonSerializer.Serialize(tasks, new JsonSerializerOptions { WriteIndented = true });
                 // Failures are shown, not thrown, so the caller's in-memory list stays as it was.
                 File.WriteAllText(filePath, json);

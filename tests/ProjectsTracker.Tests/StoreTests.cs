@@ -62,6 +62,26 @@ public class StoreTests
         AssertFailureRules(CompletedTaskStore.Load, path => CompletedTaskStore.Save(path, new List<CompletedTask>()));
     }
 
+    [Fact]
+    public void Task_stores_leave_a_file_they_could_not_read_unchanged_when_its_list_is_saved()
+    {
+        string tasksPath = TestDataFolder.NewFilePath("tasks.json");
+        File.WriteAllText(tasksPath, "[ not json");
+        var tasks = ProjectTaskStore.Load(tasksPath);
+        tasks.Add(new ProjectTask { ProjectName = "Alpha", TaskName = "Draft" });
+        ProjectTaskStore.Save(tasksPath, tasks);
+        Assert.Equal("[ not json", File.ReadAllText(tasksPath));
+        Assert.Equal(MessageBoxImage.Error, MessageBox.LastImage);
+
+        string completedPath = TestDataFolder.NewFilePath("completed_tasks.json");
+        File.WriteAllText(completedPath, "[ not json");
+        var completed = CompletedTaskStore.Load(completedPath);
+        completed.Add(new CompletedTask { ProjectName = "Alpha", TaskName = "Draft" });
+        CompletedTaskStore.Save(completedPath, completed);
+        Assert.Equal("[ not json", File.ReadAllText(completedPath));
+        Assert.Equal(MessageBoxImage.Error, MessageBox.LastImage);
+    }
+
     /// <summary>
     /// A missing file and JSON null load as an empty list with no message; a malformed file loads
     /// as an empty list with a warning; a failed save shows an error and does not throw.
