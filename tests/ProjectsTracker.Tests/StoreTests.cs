@@ -65,20 +65,22 @@ public class StoreTests
     [Fact]
     public void Task_stores_leave_a_file_they_could_not_read_unchanged_when_its_list_is_saved()
     {
-        string tasksPath = TestDataFolder.NewFilePath("tasks.json");
-        File.WriteAllText(tasksPath, "[ not json");
-        var tasks = ProjectTaskStore.Load(tasksPath);
-        tasks.Add(new ProjectTask { ProjectName = "Alpha", TaskName = "Draft" });
-        ProjectTaskStore.Save(tasksPath, tasks);
-        Assert.Equal("[ not json", File.ReadAllText(tasksPath));
-        Assert.Equal(MessageBoxImage.Error, MessageBox.LastImage);
+        AssertUnreadFileKept(ProjectTaskStore.Load, ProjectTaskStore.Save, new ProjectTask { ProjectName = "Alpha", TaskName = "Draft" });
+        AssertUnreadFileKept(CompletedTaskStore.Load, CompletedTaskStore.Save, new CompletedTask { ProjectName = "Alpha", TaskName = "Draft" });
+    }
 
-        string completedPath = TestDataFolder.NewFilePath("completed_tasks.json");
-        File.WriteAllText(completedPath, "[ not json");
-        var completed = CompletedTaskStore.Load(completedPath);
-        completed.Add(new CompletedTask { ProjectName = "Alpha", TaskName = "Draft" });
-        CompletedTaskStore.Save(completedPath, completed);
-        Assert.Equal("[ not json", File.ReadAllText(completedPath));
+    /// <summary>
+    /// A list loaded from a malformed file, once added to, is not saved over that file: the save
+    /// shows an error instead.
+    /// </summary>
+    private static void AssertUnreadFileKept<T>(Func<string, List<T>> load, Action<string, List<T>> save, T item)
+    {
+        string path = TestDataFolder.NewFilePath("data.json");
+        File.WriteAllText(path, "[ not json");
+        var list = load(path);
+        list.Add(item);
+        save(path, list);
+        Assert.Equal("[ not json", File.ReadAllText(path));
         Assert.Equal(MessageBoxImage.Error, MessageBox.LastImage);
     }
 
