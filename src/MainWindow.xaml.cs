@@ -581,8 +581,7 @@ public partial class MainWindow : System.Windows.Window
     {
         TrashDropTarget.Background = new System.Windows.Media.SolidColorBrush(System.Windows.Media.Color.FromRgb(0xF2, 0xF2, 0xF2));
 
-        object? data = e.Data.GetData(typeof(Entry));
-        if (data is not Entry entry)
+        if (e.Data.GetData(typeof(Entry)) is not Entry entry)
         {
             return;
         }
